@@ -58,10 +58,11 @@ public class ConfirmPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// ポップアップを表示する
+    /// ポップアップを表示する（onYes は「はい」で呼ばれる）
     /// </summary>
-    public void Show()
+    public void Show(System.Action onYes = null)
     {
+        _onYes = onYes;
         root.SetActive(true);
         // Re-enables the input that BeginClose switched off.
         _canvasGroup.blocksRaycasts = true;

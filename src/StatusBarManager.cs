@@ -61,6 +61,14 @@ public class StatusBarManager : MonoBehaviour
     }
 
     /// <summary>
+    /// 指定IDの現在値を取得（未登録なら false）
+    /// </summary>
+    public bool TryGetValue(string statusId, out float value)
+    {
+        return _values.TryGetValue(statusId, out value);
+    }
+
+    /// <summary>
     /// 指定IDの上限値を取得
     /// </summary>
     public float GetMaxValue(string statusId)
@@ -129,7 +137,7 @@ public class StatusBarManager : MonoBehaviour
 
     IEnumerator RunMaxActions(StatusBarEntry entry)
     {
-        var ctx = new GameContext();
+        var ctx = GameContext.Instance;
 
         // 同じチュートリアルを繰り返しても混ざらないよう、今回の貢献度をクリアしてから発動
         ResetContributionsFor(entry.statusId);

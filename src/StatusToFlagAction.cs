@@ -22,8 +22,14 @@ public class StatusToFlagAction : GameActionBase
 
     public override void Execute(GameContext context)
     {
+        if (StatusBarManager.Instance == null)
+        {
+            Debug.LogWarning("[StatusToFlagAction] StatusBarManager が見つかりません");
+            return;
+        }
+
         // An unregistered id returns early, so neither operation nor elseOperation runs.
-        if (!context.StatusValues.TryGetValue(statusId, out float value))
+        if (!StatusBarManager.Instance.TryGetValue(statusId, out float value))
         {
             Debug.LogWarning($"[StatusToFlagAction] statusId '{statusId}' が未登録です");
             return;

@@ -1,0 +1,10 @@
+/// <summary>
+/// ドラッグ方向
+/// </summary>
+public enum DragDirection
+{
+    Up,
+    Down,
+    Left,
+    Right
+}
