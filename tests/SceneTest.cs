@@ -74,5 +74,30 @@ public abstract class SceneTest : IDisposable
 
     protected static void Frame() => Engine.Step(1f / 60f);
 
+    protected static void Run(float seconds) => Engine.Run(seconds);
+
+    // フキダシごとに TMPVerticalText と Image を持つ DialogueManager
+    protected static List<DialogueManager.Bubble> Bubbles(params DialogueManager.BubbleType[] types)
+    {
+        var bubbles = new List<DialogueManager.Bubble>();
+        foreach (var type in types)
+        {
+            var root = Obj(type.ToString());
+            bubbles.Add(new DialogueManager.Bubble { type = type, root = root, image = root.AddComponent<UnityEngine.UI.Image>(), verticalText = root.AddComponent<TMPVerticalText>() });
+        }
+        Make<DialogueManager>(m => Set(m, "bubbles", bubbles));
+        return bubbles;
+    }
+
+    protected static StatusBarManager Bars(params StatusBarEntry[] entries)
+        => Make<StatusBarManager>(m => Set(m, "entries", new List<StatusBarEntry>(entries)));
+
+    protected static ConversationData Conversation(params (int bubble, string text)[] lines)
+    {
+        var data = ScriptableObject.CreateInstance<ConversationData>();
+        foreach (var (bubble, text) in lines) data.lines.Add(new ConversationData.Line { bubbleIndex = bubble, text = text });
+        return data;
+    }
+
     protected static void Set(object target, string field, object value) => Engine.SetField(target, field, value);
 }
