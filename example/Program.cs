@@ -69,9 +69,10 @@ public static class Program
 
         var button = Obj("Button");
         button.AddComponent<Image>();
-        button.AddComponent<ChangeStatusAction>().statusId = "love";
-        button.GetComponent<ChangeStatusAction>().amount = 25f;
-        button.AddComponent<ActionRunner>().actions.Add(button.GetComponent<ChangeStatusAction>());
+        var change = button.AddComponent<ChangeStatusAction>();
+        change.statusId = "love";
+        change.amount = 25f;
+        button.AddComponent<ActionRunner>().actions.Add(change);
         var label = Obj("ButtonLabel", button.transform).AddComponent<TMPro.TMP_Text>();
         Engine.SetField(button.AddComponent<ButtonState>(), "targetText", label);
 
