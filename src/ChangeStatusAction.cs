@@ -15,6 +15,7 @@ public class ChangeStatusAction : GameActionBase
     public float contributionLimit = 0f;
 
     private float _contributed;
+    private bool _resetDuringAdd;
 
     /// <summary>
     /// Tracks the net amount this action has applied, so the cap holds across repeated clicks until
@@ -54,7 +55,10 @@ public class ChangeStatusAction : GameActionBase
             }
         }
 
+        _resetDuringAdd = false;
         var applied = StatusBarManager.Instance.AddValue(statusId, amt);
+        // 最大到達でリセットされた場合は加算しない
+        if (_resetDuringAdd) return;
         // Counts what the manager reports as applied rather than what was requested, so a bar
         // clamped at its bound does not use up the cap.
         _contributed += applied;
@@ -66,5 +70,6 @@ public class ChangeStatusAction : GameActionBase
     public void ResetContribution()
     {
         _contributed = 0f;
+        _resetDuringAdd = true;
     }
 }

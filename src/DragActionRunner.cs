@@ -28,6 +28,7 @@ public class DragActionRunner : RunnerBase, IBeginDragHandler, IDragHandler, IEn
     public bool moveWithDrag = false;
 
     private Vector2 _dragStartPos;
+    private Vector2 _lastPointerPos;
     private Vector2 _dragDelta;
     private bool _isDragging = false;
 
@@ -35,6 +36,7 @@ public class DragActionRunner : RunnerBase, IBeginDragHandler, IDragHandler, IEn
     public void OnBeginDrag(PointerEventData eventData)
     {
         _dragStartPos = eventData.position;
+        _lastPointerPos = eventData.position;
         _dragDelta = Vector2.zero;
         _isDragging = true;
     }
@@ -54,11 +56,10 @@ public class DragActionRunner : RunnerBase, IBeginDragHandler, IDragHandler, IEn
             // Requires a camera tagged MainCamera; the z from ScreenToWorldPoint is dropped so the
             // object stays on its plane.
             Vector3 worldDelta = Camera.main.ScreenToWorldPoint(eventData.position)
-                - Camera.main.ScreenToWorldPoint(_dragStartPos);
+                - Camera.main.ScreenToWorldPoint(_lastPointerPos);
             transform.position += new Vector3(worldDelta.x, worldDelta.y, 0f);
-            // The start point is reset after each move, so when moving is on _dragDelta holds only
-            // the last frame's step and the final distance is small.
-            _dragStartPos = eventData.position;
+            // 移動用の前回位置を更新（_dragStartPos は開始位置のまま）
+            _lastPointerPos = eventData.position;
         }
     }
 

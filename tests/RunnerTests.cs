@@ -136,7 +136,7 @@ public class RunnerTests : SceneTest
     }
 
     [Fact]
-    public void DragRunner_ShortDragRunsNothing_AndMoveWithDragFollowsCamera()
+    public void DragRunner_ShortDragRunsNothing_AndMovingDragFollowsPointerAndCountsNetDistance()
     {
         var ctx = Context();
         var left = Flag("left");
@@ -151,10 +151,13 @@ public class RunnerTests : SceneTest
         Assert.True(Logged(LogType.Log, "距離不足: 61 / 100"));
 
         // 1080 ピクセル = 10 ワールド単位
+        // 動かしながらでも、開始位置からの正味の距離と方向で判定する
         runner.moveWithDrag = true;
-        Drag(runner, new Vector2(500f, 500f), new Vector2(446f, 500f), new Vector2(392f, 500f));
+        Drag(runner, new Vector2(500f, 500f), new Vector2(473f, 500f), new Vector2(446f, 500f), new Vector2(419f, 500f), new Vector2(392f, 500f));
         Assert.Equal(-1f, runner.transform.position.x, 3);
         Assert.Equal(0f, runner.transform.position.y, 3);
+        Assert.True(ctx.HasFlag(left));
+        Assert.Equal(1, executed);
     }
 
     // 1 行の会話（速度 2 倍で 1 秒）と待ち時間を持つ 2 ステップのシーケンス

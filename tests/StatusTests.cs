@@ -17,7 +17,7 @@ public class StatusTests : SceneTest
         var ctx = Context();
         GameFlag first = Flag("first"), second = Flag("second");
         var slider = Make<Slider>();
-        var change = Change("hp", 10f, limit: 10f);
+        var change = Change("hp", 15f, limit: 20f);
         var bars = Bars(Entry("hp", 30f, 50f, slider,
             new TimedAction { action = SetFlag(first), waitAfter = 1f },
             new TimedAction { action = SetFlag(second) }));
@@ -27,19 +27,23 @@ public class StatusTests : SceneTest
         Assert.Equal(30f, slider.value);
 
         change.Execute(ctx);
-        Assert.Equal(40f, slider.value);
-        Assert.Equal(10f, bars.AddValue("hp", 15f));
+        Assert.Equal(45f, slider.value);
+        // 上限の残り 5 だけ加算して Max に到達する
+        change.Execute(ctx);
         Assert.Equal(50f, slider.value);
+        Assert.Equal(0f, bars.AddValue("hp", 15f));
         Assert.True(ctx.HasFlag(first));
         Assert.False(ctx.HasFlag(second));
         Run(1.1f);
         Assert.True(ctx.HasFlag(second));
 
-        // Max 到達で貢献量がリセットされ、もう一度加算できる
+        // Max 到達で、満たしたアクション自身の貢献量もリセットされる
         bars.SetValue("hp", -5f);
         Assert.Equal(0f, slider.value);
         change.Execute(ctx);
-        Assert.Equal(10f, bars.GetValue("hp"));
+        change.Execute(ctx);
+        change.Execute(ctx);
+        Assert.Equal(20f, bars.GetValue("hp"));
 
         bars.SetVisible("hp", false);
         Assert.False(slider.gameObject.activeSelf);
