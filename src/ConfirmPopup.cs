@@ -63,6 +63,8 @@ public class ConfirmPopup : MonoBehaviour
     public void Show(System.Action onYes = null)
     {
         _onYes = onYes;
+        // 閉じている途中なら、保留中の非表示を取り消す
+        if (_closing != null) { StopCoroutine(_closing); _closing = null; }
         root.SetActive(true);
         // Re-enables the input that BeginClose switched off.
         _canvasGroup.blocksRaycasts = true;

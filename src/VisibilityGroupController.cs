@@ -36,6 +36,9 @@ public class VisibilityGroupController : MonoBehaviour
     [Header("管理するオブジェクト一覧")]
     public List<Entry> entries = new List<Entry>();
 
+    // 保留中の遅延非表示（エントリごと）
+    private readonly Dictionary<Entry, Coroutine> _pendingDeactivate = new Dictionary<Entry, Coroutine>();
+
     /// <summary>
     /// Start runs after every Awake in the scene, so a GameContext set up in its Awake is found
     /// here.
@@ -107,12 +110,19 @@ public class VisibilityGroupController : MonoBehaviour
             shouldShow = entry.showCondition.Evaluate(context);
         }
 
+        // 新しい評価が優先なので、保留中の遅延非表示は取り消す
+        if (_pendingDeactivate.TryGetValue(entry, out var pending))
+        {
+            StopCoroutine(pending);
+            _pendingDeactivate.Remove(entry);
+        }
+
         // クリックを処理している最中に消すと（親）ボタンが消えて止まることがあるため、
         // 非表示の時だけ1フレーム遅らせる（表示する場合はそのまま）
         if (!shouldShow && entry.deferDeactivate)
         {
             // Returns here, so the target stays active until the next frame.
-            StartCoroutine(DeactivateNextFrame(entry.target));
+            _pendingDeactivate[entry] = StartCoroutine(DeactivateNextFrame(entry.target));
             return;
         }
 

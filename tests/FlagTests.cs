@@ -26,7 +26,7 @@ public class FlagTests : SceneTest
     }
 
     [Fact]
-    public void Visibility_FollowsFlags_HideWins_EmptyShow_Deferred()
+    public void Visibility_FollowsFlags_HideWins_EmptyShow_Deferred_ReshowCancelsDeferred()
     {
         var ctx = Context();
         GameFlag a = Flag("a"), b = Flag("b");
@@ -51,6 +51,10 @@ public class FlagTests : SceneTest
         ctx.SetFlag(a);
         Assert.True(shown.activeSelf);
         Assert.True(deferred.activeSelf);
+        ctx.UnsetFlag(a);
+        ctx.SetFlag(a);
+        Frame();
+        Assert.True(deferred.activeSelf); // 同じフレームで再表示なら保留中の非表示は取り消す
 
         ctx.SetFlag(b);
         Assert.False(shown.activeSelf);

@@ -57,7 +57,7 @@ public class UiTests : SceneTest
     }
 
     [Fact]
-    public void ConfirmPopup_YesRunsCallbackOnceAndCloses_NoOnlyCloses()
+    public void ConfirmPopup_YesRunsCallbackOnceAndCloses_NoOnlyCloses_ReopenCancelsHide()
     {
         var root = Obj("Root");
         var animator = root.AddComponent<Animator>();
@@ -85,6 +85,10 @@ public class UiTests : SceneTest
         Assert.False(root.activeSelf);
 
         popup.Show();
+        no.onClick.Invoke();
+        popup.Show(); // 閉じる途中で開き直すと、前の非表示は取り消す
+        Run(0.6f);
+        Assert.True(root.activeSelf && group.blocksRaycasts);
         no.onClick.Invoke();
         Run(0.6f);
         Assert.Equal(1, confirmed);
