@@ -12,7 +12,7 @@ public class SetAnimationSpeedAction : GameActionBase
     {
         GameObjectController target = context.GetObject(targetObjectId);
 
-        // An unknown id does nothing and logs no warning.
+        // An unknown id does nothing here; GetObject has already logged a warning.
         if (target == null) return;
 
         target.SetAnimationSpeed(speed);
